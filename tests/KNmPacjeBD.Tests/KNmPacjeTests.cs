@@ -114,7 +114,7 @@ public class KNmPacjeTests : IDisposable
         knm.BuscarPathProgramaArreglo(new object[] { "nomina" }, "", "", "", out data);
         Assert.Equal(new object[] { "EMP/nomina.exe" }, (object[])data);
         knm.ActualizarSalidas("salida-test");
-        knm.EjecutarSQL(new object[] { "SELECT usuario, programa FROM salidas WHERE programa = 'salida-test'" }, out data, out error);
+        knm.EjecutarSQL(new object[] { "SELECT usuario, programa FROM salidas" }, out data, out error);
         Assert.Equal(new object[] { "ana", "salida-test" }, (object[])data);
     }
 

@@ -57,13 +57,15 @@ namespace KNmPacjeBD
 
         /// <summary>
         /// Keeps both values so InicializaServer can rebuild the channel after a dropped
-        /// connection. Replacing com does not close the previous channel.
+        /// connection. The previous channel is aborted once the new one is in place.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            IKNmPacjeWCF previous = com;
             com = new KactusDiscovery.ServiceWrapper<IKNmPacjeWCF>(valueA, valueB).Channel;
+            if (previous != null) ((IClientChannel)previous).Abort();
         }
 
 

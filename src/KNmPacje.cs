@@ -24,8 +24,8 @@ namespace KNmPacjeBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
 
         #region Constructor
@@ -47,7 +47,7 @@ namespace KNmPacjeBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -59,12 +59,12 @@ namespace KNmPacjeBD
         /// Keeps both values so InicializaServer can rebuild the channel after a dropped
         /// connection. The previous channel is aborted once the new one is in place.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             IKNmPacjeWCF previous = com;
-            com = new KactusDiscovery.ServiceWrapper<IKNmPacjeWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKNmPacjeWCF>(host, port).Channel;
             if (previous != null) ((IClientChannel)previous).Abort();
         }
 

@@ -1,4 +1,3 @@
-using KNmPacjeBD;
 using System.ServiceModel;
 using System;
 using System.Runtime.InteropServices;
@@ -76,7 +75,7 @@ namespace KNmPacjeBD
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object ret; ;
+            object ret;
             try
             {
                 ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -314,9 +313,8 @@ namespace KNmPacjeBD
             try
             {
                 g_data_in = p_data_in;
-                object[] o = (object[])p_data_in;
                 object[] o2;
-                int i = com.ProgramLogin(o, out o2, out p_txtError);
+                int i = com.ProgramLogin((object[])p_data_in, out o2, out p_txtError);
                 p_data_out = o2;
                 return i;
             }
@@ -445,9 +443,8 @@ namespace KNmPacjeBD
         {
             try
             {
-                object[] o = (object[])pArrPrograma;
                 object[] o2;
-                com.BuscarPathProgramaArreglo(o, pStParams, pStTipUsua, pStCodUsua, out o2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out o2);
                 pDataOUT = o2;
             }
             catch (FaultException ex)
@@ -475,9 +472,7 @@ namespace KNmPacjeBD
         {
             try
             {
-                object[] o = (object[])pDataIN;
-                int i = com.GenerarRMT(o);
-                return i;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -505,8 +500,7 @@ namespace KNmPacjeBD
         {
             try
             {
-                object[] o = (object[])pDataIN;
-                com.AsignaEmpresa(o);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
